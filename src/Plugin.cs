@@ -65,9 +65,9 @@ namespace CatChecker.PluginSccm
 
         /// <summary>
         /// Merges a test result into the overall plugin state. From notVisited or inactive the
-        /// incoming state is always taken. From warning only an error is taken, so warning then ok
-        /// stays warning. Any other current state is kept, so once error is reached later results
-        /// never change it.
+        /// incoming state is always taken. From ok a warning or an error is taken, from warning only
+        /// an error, so warning then ok stays warning. Once error is reached later results never
+        /// change it.
         /// </summary>
         private void updatePluginState(state state)
         {
@@ -83,6 +83,10 @@ namespace CatChecker.PluginSccm
             else if (m_state == state.warning && state == state.error)
             {
                 m_state = state.error;
+            }
+            else if (m_state == state.ok && (state == state.warning || state == state.error))
+            {
+                m_state = state;
             }
         }
 
