@@ -67,10 +67,11 @@ namespace CatChecker.PluginSccm
         /// Merges a test result into the overall plugin state. From notVisited or inactive the
         /// incoming state is always taken. From ok a warning or an error is taken, from warning only
         /// an error, so warning then ok stays warning. Once error is reached later results never
-        /// change it.
+        /// change it. A change is announced through StateChanged with the plugin name.
         /// </summary>
         private void updatePluginState(state state)
         {
+            state oldState = m_state;
 
             if (m_state == state.notVisited)
             {
@@ -88,6 +89,8 @@ namespace CatChecker.PluginSccm
             {
                 m_state = state;
             }
+            if (m_state != oldState && StateChangedEvent != null)
+                StateChangedEvent(name, m_state);
         }
 
         #region IPlugin Member

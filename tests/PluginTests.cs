@@ -97,9 +97,12 @@ public class PluginTests : IDisposable
     public void overallStateMergesResults(state expected, state[] results)
     {
         start(true);
+        String announced = null;
+        m_plugin.StateChanged += (name, state) => announced = name + ": " + state;
         foreach (state result in results)
             hand(0x04, result, "", new Hashtable());
         Assert.Equal(expected, m_plugin.state);
+        Assert.Equal("Sccm: " + expected, announced);
     }
 
     [Fact]
